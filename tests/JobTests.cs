@@ -103,6 +103,25 @@ public class JobTests : IDisposable
         }
     }
 
+    // Chooses a procedure in the list; returns the box that shows its text.
+    private static TextBox Choose(StoredProc form, string procedure)
+    {
+        ListBox list = (ListBox)Member(form, "lstProc");
+        list.SelectedIndex = list.FindStringExact(procedure);
+        return (TextBox)Member(form, "txtShowProc");
+    }
+
+    // Changes up_goods_list's order by in the box and presses 确认, answering its question with
+    // the given button; returns what the dialogs showed.
+    private List<string> EditAndConfirm(StoredProc form, string answer)
+    {
+        TextBox box = Choose(form, "up_goods_list");
+        box.Text = box.Text.Replace("order by id", "order by name");
+        List<string> shown = Answer(answer);
+        ((Button)Member(form, "btn_ok")).PerformClick();
+        return shown;
+    }
+
     private static List<string> Names(ListBox list)
     {
         List<string> names = new List<string>();
@@ -130,24 +149,16 @@ public class JobTests : IDisposable
     public void ChoosingAProcedureShowsItsText()
     {
         StoredProc form = Open<StoredProc>("btn_proc");
-        ListBox list = (ListBox)Member(form, "lstProc");
-        list.SelectedIndex = list.FindStringExact("up_goods_list");
-        Assert.Equal(StoredText("up_goods_list"), ((TextBox)Member(form, "txtShowProc")).Text);
+        Assert.Equal(StoredText("up_goods_list"), Choose(form, "up_goods_list").Text);
     }
 
     [Fact]
     public void ConfirmingAnEditStoresItAndShowsTheStoredTextAndCloseClosesTheWindow()
     {
         StoredProc form = Open<StoredProc>("btn_proc");
-        ListBox list = (ListBox)Member(form, "lstProc");
-        TextBox box = (TextBox)Member(form, "txtShowProc");
-        list.SelectedIndex = list.FindStringExact("up_goods_list");
-        box.Text = box.Text.Replace("order by id", "order by name");
-        List<string> shown = Answer("Yes");
-        ((Button)Member(form, "btn_ok")).PerformClick();
-        Assert.Equal(new[] { "您是否确定修改该存储过程？" }, shown);
+        Assert.Equal(new[] { "您是否确定修改该存储过程？" }, EditAndConfirm(form, "Yes"));
         Assert.Equal("-- lists the goods\nCREATE PROCEDURE up_goods_list\nAS\nselect * from goods order by name\n", StoredText("up_goods_list"));
-        Assert.Equal(StoredText("up_goods_list"), box.Text);
+        Assert.Equal(StoredText("up_goods_list"), ((TextBox)Member(form, "txtShowProc")).Text);
         ((Button)Member(form, "btn_close")).PerformClick();
         Assert.True(form.IsDisposed);
     }
@@ -155,13 +166,8 @@ public class JobTests : IDisposable
     [Fact]
     public void AnsweringNoLeavesTheProcedureAsItWas()
     {
-        StoredProc form = Open<StoredProc>("btn_proc");
-        ListBox list = (ListBox)Member(form, "lstProc");
-        list.SelectedIndex = list.FindStringExact("up_goods_list");
         string before = StoredText("up_goods_list");
-        ((TextBox)Member(form, "txtShowProc")).Text = before.Replace("order by id", "order by name");
-        Answer("No");
-        ((Button)Member(form, "btn_ok")).PerformClick();
+        EditAndConfirm(Open<StoredProc>("btn_proc"), "No");
         Assert.Equal(before, StoredText("up_goods_list"));
     }
 
