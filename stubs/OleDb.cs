@@ -47,8 +47,7 @@ namespace System.Data.OleDb
         public int Fill(DataSet dataSet, string srcTable)
         {
             SqliteConnection con = connection.sqlite;
-            bool wasClosed = con.State == ConnectionState.Closed;
-            if (wasClosed) con.Open();
+            con.Open();
             try
             {
                 Match help = Regex.Match(sql, @"^\s*sp_helptext\s+\[((?:[^\]]|\]\])*)\]\s*$", RegexOptions.IgnoreCase);
@@ -79,7 +78,7 @@ namespace System.Data.OleDb
             }
             finally
             {
-                if (wasClosed) con.Close();
+                con.Close();
             }
         }
     }
