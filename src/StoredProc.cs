@@ -229,7 +229,7 @@ namespace sqlserver0529
             // name.
             this.sql = "select name from sysobjects where xtype='p' and category=0 order by name";
             //执行数据库操作程序。
-            this.Connect(this.strCon, this.sql);
+            if (!this.Connect(this.strCon, this.sql)) return;
             //设置程序数据框中显示内容
             this.lstProc.DataSource = ds.Tables["test"].DefaultView;
             this.lstProc.DisplayMember = "name";
@@ -245,10 +245,10 @@ namespace sqlserver0529
         /// </summary>
         /// <param name="strCon">连接字符串</param>
         /// <param name="SqlString">执行的SQL语句</param>
-        private void Connect(string strCon, string SqlString)
+        private bool Connect(string strCon, string SqlString)
         {
-            // Errors are shown in a message box and not rethrown. Callers then keep using the
-            // previous ds.
+            // Errors are shown in a message box and not rethrown; false tells the caller that ds
+            // holds no result.
             try
             {
                 OleDbConnection myConnect = new OleDbConnection(strCon);
@@ -256,10 +256,12 @@ namespace sqlserver0529
                 ds = new DataSet();
                 myCommand.Fill(ds, "test");
                 myConnect.Close();
+                return true;
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
+                return false;
             }
         }
         //显示过程过程
@@ -269,7 +271,7 @@ namespace sqlserver0529
             // in their original order.
             string sqlViewProc = "sp_helptext [" + strProcText.Replace("]", "]]") + "]";
             string UserView = "";
-            this.Connect(this.strCon, sqlViewProc);
+            if (!this.Connect(this.strCon, sqlViewProc)) return;
             //循环读出数据库符合要求的数据填入字符串中。
             foreach (DataRowView myRow in ds.Tables["test"].DefaultView)
             {
@@ -307,13 +309,14 @@ namespace sqlserver0529
                 //===================创建存储过程的 字符快始位置到结束位置
                 strFront = strProcText.Substring(0, m_intPos1);
                 // If neither keyword is found, the index is -1 and Substring throws. The catch
-                // then returns the text unchanged.
+                // shows the error and returns null, so the caller runs nothing.
                 strBack = strProcText.Substring(m_intPos2, strProcText.Length - m_intPos2);
                 strProcText = strFront + "ALTER PROCEDURE" + strBack;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                return null;
             }
 
             return strProcText;
@@ -347,12 +350,13 @@ namespace sqlserver0529
 
                     string m_strProc = this.txtShowProc.Text;
                     m_strProc = this.ReplaceStr(m_strProc);
+                    if (m_strProc == null) return;
                     // The edited ALTER statement is run through the same fill call used for
                     // queries.
-                    this.Connect(this.strCon, m_strProc);
-                    // Reloads the text from the server, so the box shows the stored version after
-                    // the change.
-                    this.ShowProc(this.lstProc.Text);
+                    // Once the change went through, reloads the text from the server, so the box
+                    // shows the stored version; after a failure the box keeps the edit.
+                    if (this.Connect(this.strCon, m_strProc))
+                        this.ShowProc(this.lstProc.Text);
                 }
                 catch (Exception ex)
                 {

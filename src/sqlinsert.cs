@@ -125,7 +125,7 @@ namespace sqlserver0529
             // 
             this.saveFileDialog1.DefaultExt = "sql";
             this.saveFileDialog1.FileName = "doc1";
-            this.saveFileDialog1.Filter = "脚本文件(*.sql)|*.sql|文本文件(*.txt)|*.txt|所有文件(*.*)|*.*\"";
+            this.saveFileDialog1.Filter = "脚本文件(*.sql)|*.sql|文本文件(*.txt)|*.txt|所有文件(*.*)|*.*";
             this.saveFileDialog1.OverwritePrompt = false;
             // 
             // sqlinsert
@@ -155,7 +155,16 @@ namespace sqlserver0529
         {
             // Doubling any ] keeps a table name that contains one inside the bracketed identifier.
             string sqlstr = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "]";
-            connnent(sqlstr, 1);
+            try
+            {
+                connnent(sqlstr, 1);
+            }
+            catch (Exception ex)
+            {
+                // The table cannot be read, so the window closes after the error.
+                MessageBox.Show(ex.Message);
+                this.Close();
+            }
         }
         //退出会话框
         private void button2_Click(object sender, System.EventArgs e)
@@ -172,9 +181,9 @@ namespace sqlserver0529
                 if (s != "")
                 {
                     Fileclass fs = new Fileclass(s);
-                    // Lists the table's columns with their type names. Rows whose colstat is 1 are
-                    // treated as identity columns and left out of the script.
-                    string sqlstr2 = "select a.name as 字段名, b.name as  数据类型 ,a.colstat as 是否自增 from syscolumns a inner join systypes b on a.xtype=b.xusertype where a.id = (select id from sysobjects where xtype = 'U' and name = '" + (sqltable ?? "").Replace("'", "''") + "')";
+                    // Lists the table's columns with their type names, in column order. Rows whose
+                    // colstat is 1 are treated as identity columns and left out of the script.
+                    string sqlstr2 = "select a.name as 字段名, b.name as  数据类型 ,a.colstat as 是否自增 from syscolumns a inner join systypes b on a.xtype=b.xusertype where a.id = (select id from sysobjects where xtype = 'U' and name = '" + (sqltable ?? "").Replace("'", "''") + "') order by a.colid";
                     string strC = "Provider = SQLOLEDB.1;User ID=" + sqluid + ";password=" + sqlpwd + ";Initial Catalog=" + sqldb + ";Data Source=" + sqlname + "";
                     OleDbConnection sconn2 = new OleDbConnection(strC);
                     OleDbDataAdapter cmd2 = new OleDbDataAdapter(sqlstr2, sconn2);
@@ -209,7 +218,7 @@ namespace sqlserver0529
                             // loop reruns this check for every column that qualifies.
                             if (ys[z, 2] == "1")
                             {
-                                string sqlstr3 = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "] order by " + ys[z, 0];
+                                string sqlstr3 = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "] order by [" + ys[z, 0].Replace("]", "]]") + "]";
                                 connnent(sqlstr3, 2);
                                 break;
                             }
@@ -222,18 +231,18 @@ namespace sqlserver0529
                     foreach (DataRowView myrow in data_view)//从数据库读取数据往数据框中写入
                     {
                         string insertstr;
-                        insertstr = "insert into [" + sqltable + "](";
+                        insertstr = "insert into [" + sqltable.Replace("]", "]]") + "](";
                         for (int i = 0; i < data_view.Table.Columns.Count; i++)
                         {
                             // Identity columns are skipped here and in the values list, so both
                             // lists keep the same count and order.
                             if (ys[i, 2] != "1")
                             {
-                                insertstr = insertstr + ys[i, 0] + ",";
+                                insertstr = insertstr + "[" + ys[i, 0].Replace("]", "]]") + "],";
                             }
                         }
-                        // Drops the trailing comma, for example "insert into [t](a,b," becomes
-                        // "insert into [t](a,b)".
+                        // Drops the trailing comma, for example "insert into [t]([a],[b]," becomes
+                        // "insert into [t]([a],[b])".
                         insertstr = insertstr.Substring(0, insertstr.Length - 1) + ")";
                         insertstr = insertstr + " values(";
                         for (int i = 0; i < data_view.Table.Columns.Count; i++)
@@ -267,8 +276,8 @@ namespace sqlserver0529
                                 if (ys[i, 2].Trim() != "1")
                                 {
                                     // Every other type is quoted, with embedded quotes doubled.
-                                    // For example, O'Neil becomes 'O''Neil'.
-                                    insertstr = insertstr + "'" + myrow[i].ToString().Replace("'", "''") + "',";
+                                    // For example, O'Neil becomes 'O''Neil'. A DB null is null.
+                                    insertstr = insertstr + (myrow[i] is DBNull ? "null," : "'" + myrow[i].ToString().Replace("'", "''") + "',");
                                 }
                             }
                         }

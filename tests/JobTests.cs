@@ -60,9 +60,7 @@ public class JobTests : IDisposable
         ((TextBox)Member(main, "txtDb")).Text = db;
         ((TextBox)Member(main, "txtTable")).Text = table;
         ((Button)Member(main, button)).PerformClick();
-        foreach (Form f in Application.OpenForms)
-            if (f is T) return (T)f;
-        throw new InvalidOperationException(typeof(T).Name + " did not open");
+        return Application.OpenForms.OfType<T>().Last();
     }
 
     // Answers the modal dialogs that open from now on, in turn, by clicking the button with the
@@ -172,23 +170,43 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void EditTurnsTheShortCreateProcIntoAlterProcedureAndLeavesOtherTextAsItIs()
+    public void EditTurnsTheShortCreateProcIntoAlterProcedureAndRefusesOtherText()
     {
         StoredProc form = Open<StoredProc>("btn_proc");
         Assert.Equal("ALTER PROCEDURE up_x as select 1", Call(form, "ReplaceStr", "Create Proc up_x as select 1"));
         List<string> shown = Answer();
-        Assert.Equal("select 1", Call(form, "ReplaceStr", "select 1"));
+        Assert.Null(Call(form, "ReplaceStr", "select 1"));
         Assert.Single(shown);
     }
 
+    // A query that fails shows its error, and the window keeps what it showed or was typed.
     [Fact]
-    public void TableWindowShowsEveryRowAndCancelClosesIt()
+    public void AFailedQueryShowsItsErrorAndTheWindowKeepsItsText()
+    {
+        List<string> shown = Answer("OK", "OK", "Yes", "OK");
+        StoredProc form = Open<StoredProc>("btn_proc", db: "missing");
+        Assert.Equal("没有存储过程", ((TextBox)Member(form, "txtShowProc")).Text);
+        form.Dispose();
+        form = Open<StoredProc>("btn_proc");
+        TextBox box = Choose(form, "up_goods_list");
+        Call(form, "ShowProc", "up_gone");
+        box.Text = box.Text.Replace("up_goods_list", "up_goods_lisx");
+        ((Button)Member(form, "btn_ok")).PerformClick();
+        Assert.Equal(4, shown.Count);
+        Assert.Contains("up_goods_lisx", box.Text);
+    }
+
+    [Fact]
+    public void TableWindowShowsEveryRowAndCancelOrAnErrorClosesIt()
     {
         sqlinsert form = Open<sqlinsert>("btn_insert");
         DataView rows = (DataView)((DataGrid)Member(form, "insert_Grid")).DataSource;
         Assert.Equal(new object[] { 3, 1, 2 }, new object[] { rows[0]["id"], rows[1]["id"], rows[2]["id"] });
         ((Button)Member(form, "button2")).PerformClick();
         Assert.True(form.IsDisposed);
+        List<string> shown = Answer();
+        Assert.True(Open<sqlinsert>("btn_insert", table: "nosuch").IsDisposed);
+        Assert.Single(shown);
     }
 
     [Fact]
@@ -201,9 +219,9 @@ public class JobTests : IDisposable
         ((Button)Member(form, "button1")).PerformClick();
         Assert.Equal(new[] { "Save As", "脚本制作完成" }, shown);
         Assert.Equal(
-            "insert into [goods](name,price,qty,weight,onsale,added) values('绿茶',8,20,1.5,1,'01/15/2024 00:00:00')\r\n" +
-            "insert into [goods](name,price,qty,weight,onsale,added) values('coffee',30.75,5,null,1,'02/10/2024 00:00:00')\r\n" +
-            "insert into [goods](name,price,qty,weight,onsale,added) values('O''Neil tea',12.5,null,0.25,0,'03/01/2024 00:00:00')\r\n" +
+            "insert into [goods]([name],[price],[qty],[weight],[onsale],[added]) values('绿茶',8,20,1.5,1,'01/15/2024 00:00:00')\r\n" +
+            "insert into [goods]([name],[price],[qty],[weight],[onsale],[added]) values('coffee',30.75,5,null,1,null)\r\n" +
+            "insert into [goods]([name],[price],[qty],[weight],[onsale],[added]) values('O''Neil tea',12.5,null,0.25,0,'03/01/2024 00:00:00')\r\n" +
             "\r\n\r\n", File.ReadAllText(file));
         Assert.True(form.IsDisposed);
     }
