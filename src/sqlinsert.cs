@@ -31,7 +31,7 @@ namespace sqlserver0529
         /// <summary>
         /// 制作Insert语句的连接过程，参数定义为执行的脚本和调用这个方法的数字（1为形成列数，2为查先行内容）
         /// </summary>
-        private void connnent(string sqlstr, int num)
+        private void Connect(string sqlstr, int num)
         {
             // The connection string is built from the five constructor values, so every query on
             // this form runs against the same server, database and login.
@@ -157,7 +157,7 @@ namespace sqlserver0529
             string sqlstr = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "]";
             try
             {
-                connnent(sqlstr, 1);
+                Connect(sqlstr, 1);
             }
             catch (Exception ex)
             {
@@ -219,7 +219,7 @@ namespace sqlserver0529
                             if (ys[z, 2] == "1")
                             {
                                 string sqlstr3 = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "] order by [" + ys[z, 0].Replace("]", "]]") + "]";
-                                connnent(sqlstr3, 2);
+                                Connect(sqlstr3, 2);
                                 break;
                             }
                         }
