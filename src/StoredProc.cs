@@ -39,8 +39,7 @@ namespace sqlserver0529
             sqlServer = main_1.sqlname;
             sqlUid = main_1.sqluid;
             sqlPwd = main_1.sqlpwd;
-            // The database name is taken from main_1.sqltable.
-            DbName = main_1.sqltable;
+            DbName = main_1.sqldb;
             // When no database has been chosen, the constructor returns before
             // InitializeComponent, so the form has no controls.
             if (DbName == null)

@@ -13,7 +13,7 @@ namespace sqlserver0529
         public static string sqlname = null;
         public static string sqluid = null;
         public static string sqlpwd = null;
-        public static string sqltable = null;
+        public static string sqldb = null;
 
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label2;
@@ -183,13 +183,13 @@ namespace sqlserver0529
         {
             Application.Run(new main_1());
         }
-        //打开存储过程窗体，没有填写数据库时sqltable为null
+        //打开存储过程窗体，没有填写数据库时sqldb为null
         private void btn_proc_Click(object sender, System.EventArgs e)
         {
             sqlname = txtServer.Text;
             sqluid = txtUid.Text;
             sqlpwd = txtPwd.Text;
-            sqltable = txtDb.Text == "" ? null : txtDb.Text;
+            sqldb = txtDb.Text == "" ? null : txtDb.Text;
             new StoredProc().Show();
         }
         //打开Insert脚本窗体
