@@ -264,11 +264,11 @@ namespace sqlserver0529
             }
         }
         //显示过程过程
-        private void ShowProc(string strProcText)
+        private void ShowProc(string strProcName)
         {
             // sp_helptext returns the source text split over several rows, which are joined below
             // in their original order.
-            string sqlViewProc = "sp_helptext [" + strProcText.Replace("]", "]]") + "]";
+            string sqlViewProc = "sp_helptext [" + strProcName.Replace("]", "]]") + "]";
             string UserView = "";
             if (!this.Connect(this.strCon, sqlViewProc)) return;
             //循环读出数据库符合要求的数据填入字符串中。
