@@ -194,17 +194,17 @@ namespace sqlserver0529
                     //实例化试图
                     DataView dataview = new DataView(ds2.Tables["test"]);
                     int m = dataview.Table.Rows.Count;//得到行数
-                    // Each row of ys holds the column name, the type name and the colstat text.
-                    // Later loops index ys by the column position in select *.
-                    string[,] ys = new string[m, 3];
+                    // Each row of fields holds the column name, the type name and the colstat text.
+                    // Later loops index fields by the column position in select *.
+                    string[,] fields = new string[m, 3];
                     int z = 0;
                     foreach (DataRowView myrow in dataview)
                     {
                         for (int i = 0; i < dataview.Table.Columns.Count; i++)
                         {
-                            if (i == 0) { ys[z, 0] = myrow[i].ToString(); }
-                            if (i == 1) { ys[z, 1] = myrow[i].ToString(); }
-                            if (i == 2) { ys[z, 2] = myrow[i].ToString(); }
+                            if (i == 0) { fields[z, 0] = myrow[i].ToString(); }
+                            if (i == 1) { fields[z, 1] = myrow[i].ToString(); }
+                            if (i == 2) { fields[z, 2] = myrow[i].ToString(); }
                         }
                         z = z + 1;
                     }
@@ -216,9 +216,9 @@ namespace sqlserver0529
                             // When a column has colstat 1, the rows are reloaded ordered by that
                             // column. The inner loop ends after the first query, and the outer
                             // loop reruns this check for every column that qualifies.
-                            if (ys[z, 2] == "1")
+                            if (fields[z, 2] == "1")
                             {
-                                string sqlstr3 = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "] order by [" + ys[z, 0].Replace("]", "]]") + "]";
+                                string sqlstr3 = "select * from [" + (sqltable ?? "").Replace("]", "]]") + "] order by [" + fields[z, 0].Replace("]", "]]") + "]";
                                 Connect(sqlstr3, 2);
                                 break;
                             }
@@ -236,9 +236,9 @@ namespace sqlserver0529
                         {
                             // Identity columns are skipped here and in the values list, so both
                             // lists keep the same count and order.
-                            if (ys[i, 2] != "1")
+                            if (fields[i, 2] != "1")
                             {
-                                insertstr = insertstr + "[" + ys[i, 0].Replace("]", "]]") + "],";
+                                insertstr = insertstr + "[" + fields[i, 0].Replace("]", "]]") + "],";
                             }
                         }
                         // Drops the trailing comma, for example "insert into [t]([a],[b]," becomes
@@ -247,9 +247,9 @@ namespace sqlserver0529
                         insertstr = insertstr + " values(";
                         for (int i = 0; i < data_view.Table.Columns.Count; i++)
                         {
-                            if (ys[i, 1].Trim() == "int" || ys[i, 1].Trim() == "decimal" || ys[i, 1].Trim() == "numeric" || ys[i, 1].Trim() == "bigint" || ys[i, 1].Trim() == "bit" || ys[i, 1].Trim() == "float" || ys[i, 1].Trim() == "money" || ys[i, 1].Trim() == "tinyint" || ys[i, 1].Trim() == "smallint" || ys[i, 1].Trim() == "real" || ys[i, 1].Trim() == "smallmoney")
+                            if (fields[i, 1].Trim() == "int" || fields[i, 1].Trim() == "decimal" || fields[i, 1].Trim() == "numeric" || fields[i, 1].Trim() == "bigint" || fields[i, 1].Trim() == "bit" || fields[i, 1].Trim() == "float" || fields[i, 1].Trim() == "money" || fields[i, 1].Trim() == "tinyint" || fields[i, 1].Trim() == "smallint" || fields[i, 1].Trim() == "real" || fields[i, 1].Trim() == "smallmoney")
                             {
-                                if (ys[i, 2].Trim() != "1")
+                                if (fields[i, 2].Trim() != "1")
                                 {
                                     // An empty string here means a DB null, so it is written
                                     // unquoted as null.
@@ -257,11 +257,11 @@ namespace sqlserver0529
                                     {
                                         insertstr = insertstr + "null,";
                                     }
-                                    else if (ys[i, 1].Trim() == "bit" && myrow[i].ToString() == "True")
+                                    else if (fields[i, 1].Trim() == "bit" && myrow[i].ToString() == "True")
                                     {
                                         insertstr = insertstr + "1,";
                                     }
-                                    else if (ys[i, 1].Trim() == "bit" && myrow[i].ToString() == "False")
+                                    else if (fields[i, 1].Trim() == "bit" && myrow[i].ToString() == "False")
                                     {
                                         insertstr = insertstr + "0,";
                                     }
@@ -273,7 +273,7 @@ namespace sqlserver0529
                             }
                             else
                             {
-                                if (ys[i, 2].Trim() != "1")
+                                if (fields[i, 2].Trim() != "1")
                                 {
                                     // Every other type is quoted, with embedded quotes doubled.
                                     // For example, O'Neil becomes 'O''Neil'. A DB null is null.
