@@ -16,13 +16,13 @@ using Xunit;
 // Each test works on its own copy of the sample database, made from stubs/sample.sql, and goes
 // through the forms as main_1 opens them. The statics of main_1 are shared, so no test runs in
 // parallel with another.
-public class JobTests : IDisposable
+public class FormTests : IDisposable
 {
     private readonly string server = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
     private readonly main_1 main = new main_1();
     private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 
-    public JobTests()
+    public FormTests()
     {
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         Directory.CreateDirectory(server);
