@@ -227,7 +227,6 @@ namespace sqlserver0529
                     }
                     // 实例化视图
                     DataView data_view = new DataView(ds.Tables["test"]);
-                    string final = "";
                     foreach (DataRowView myrow in data_view)//从数据库读取数据往数据框中写入
                     {
                         string insertstr;
@@ -285,11 +284,8 @@ namespace sqlserver0529
                         // Removes the last comma, giving for example "values(1,'x')".
                         insertstr = insertstr.Substring(0, insertstr.Length - 1) + ")";
                         insertstr = insertstr + "\r\n";
-                        final = final + insertstr;
-                        // Each statement is written as soon as it is built, then the buffer is
-                        // cleared, so final never holds more than one row.
-                        fs.WriteFile(final);//将读取信息存入文件
-                        final = "";
+                        // Each statement is written as soon as it is built.
+                        fs.WriteFile(insertstr);//将读取信息存入文件
 
                     }
                     fs.WriteFile("\r\n\r\n");//文件尾写入换行
